@@ -1,0 +1,9 @@
+namespace ExtratorXml.Enums;
+
+public enum TipoXml
+{
+    Enviadas,
+    Enviadas2,
+    Canceladas,
+    Nfe
+}
