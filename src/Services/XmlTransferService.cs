@@ -11,7 +11,7 @@ namespace ExtratorXml.Services;
 
 public class XmlTransferService
 {
-    private const string SERVER_IP = "203.0.113.10";
+    private static string SERVER_IP => Environment.GetEnvironmentVariable("EXTRATORXML_SERVIDOR") ?? "203.0.113.10";
     private const string FTP_USERNAME = "FTP_USERNAME_PLACEHOLDER";
     private const string FTP_PASSWORD = "FTP_PASSWORD_PLACEHOLDER";
     private const string SERVER_BASE_PATH = "/xmls";
