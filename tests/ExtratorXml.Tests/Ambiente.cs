@@ -19,7 +19,8 @@ public sealed class Ambiente : IDisposable
     public const string Autorizada = "<nfeProc xmlns=\"http://www.portalfiscal.inf.br/nfe\"><protNFe><infProt><cStat>100</cStat></infProt></protNFe></nfeProc>";
 
     public readonly string Pasta = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-    public readonly string Servidor = $"127.0.0.1:{PortaLivre()}";
+    private readonly int porta = PortaLivre();
+    public string Servidor => $"127.0.0.1:{porta}";
     private readonly string pastaAnterior = Directory.GetCurrentDirectory();
     private Process? ftp;
 
@@ -32,7 +33,7 @@ public sealed class Ambiente : IDisposable
     public static string Evento(string tpEvento, string cStat) =>
         $"<retEvento xmlns=\"http://www.portalfiscal.inf.br/nfe\"><infEvento><tpEvento>{tpEvento}</tpEvento><cStat>{cStat}</cStat></infEvento></retEvento>";
 
-    public static int PortaLivre()
+    private static int PortaLivre()
     {
         var escuta = new TcpListener(IPAddress.Loopback, 0);
         escuta.Start();
@@ -75,14 +76,13 @@ public sealed class Ambiente : IDisposable
     public void IniciarFtp()
     {
         Directory.CreateDirectory(Path.Combine(Pasta, "ftp", "xmls"));
-        var porta = Servidor.Split(':')[1];
         ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3",
             $"-m pyftpdlib -i 127.0.0.1 -p {porta} -w -d {Path.Combine(Pasta, "ftp")} -u FTP_USERNAME_PLACEHOLDER -P FTP_PASSWORD_PLACEHOLDER")
         { UseShellExecute = false, RedirectStandardError = true });
         ftp!.BeginErrorReadLine();
         Esperar(() =>
         {
-            try { using (new TcpClient("127.0.0.1", int.Parse(porta))) return true; }
+            try { using (new TcpClient("127.0.0.1", porta)) return true; }
             catch (SocketException) { return false; }
         });
     }
