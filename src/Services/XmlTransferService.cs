@@ -12,8 +12,8 @@ namespace ExtratorXml.Services;
 public class XmlTransferService
 {
     private static string SERVER_IP => Environment.GetEnvironmentVariable("EXTRATORXML_SERVIDOR") ?? "203.0.113.10";
-    private const string FTP_USERNAME = "FTP_USERNAME_PLACEHOLDER";
-    private const string FTP_PASSWORD = "FTP_PASSWORD_PLACEHOLDER";
+    private static string FTP_USERNAME => Environment.GetEnvironmentVariable("EXTRATORXML_USUARIO") ?? "FTP_USERNAME_PLACEHOLDER";
+    private static string FTP_PASSWORD => Environment.GetEnvironmentVariable("EXTRATORXML_SENHA") ?? "FTP_PASSWORD_PLACEHOLDER";
     private const string SERVER_BASE_PATH = "/xmls";
 
     public void TransferirXmlsParaServidor()
@@ -175,9 +175,15 @@ public class XmlTransferService
 
         using (var archive = ZipFile.Open(zipPath, ZipArchiveMode.Create))
         {
+            // Arquivos de pastas diferentes podem ter o mesmo nome: os repetidos ganham _2, _3...
+            var nomesUsados = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var file in xmlFiles)
             {
                 var fileName = Path.GetFileName(file);
+                for (var i = 2; !nomesUsados.Add(fileName); i++)
+                {
+                    fileName = $"{Path.GetFileNameWithoutExtension(file)}_{i}{Path.GetExtension(file)}";
+                }
                 archive.CreateEntryFromFile(file, fileName);
             }
         }
@@ -429,7 +435,8 @@ public class XmlTransferService
             var xml = XDocument.Load(caminhoArquivo);
             var ns = (XNamespace)"http://www.portalfiscal.inf.br/nfe";
 
-            var infEvento = xml.Descendants(ns + "infEvento").FirstOrDefault();
+            // O infEvento da resposta (retEvento) é o que traz o cStat; o do pedido (evento) não tem
+            var infEvento = xml.Descendants(ns + "infEvento").FirstOrDefault(e => e.Element(ns + "cStat") != null);
             if (infEvento != null)
             {
                 var tpEvento = infEvento.Element(ns + "tpEvento");

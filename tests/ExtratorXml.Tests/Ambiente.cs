@@ -28,10 +28,14 @@ public sealed class Ambiente : IDisposable
     {
         Directory.SetCurrentDirectory(Pasta);
         Environment.SetEnvironmentVariable("EXTRATORXML_SERVIDOR", Servidor);
+        Environment.SetEnvironmentVariable("EXTRATORXML_USUARIO", "loja");
+        Environment.SetEnvironmentVariable("EXTRATORXML_SENHA", "segredo");
     }
 
+    /// <summary>procEventoNFe: o pedido (evento) sem cStat, depois a resposta (retEvento) com ele.</summary>
     public static string Evento(string tpEvento, string cStat) =>
-        $"<retEvento xmlns=\"http://www.portalfiscal.inf.br/nfe\"><infEvento><tpEvento>{tpEvento}</tpEvento><cStat>{cStat}</cStat></infEvento></retEvento>";
+        $"<procEventoNFe xmlns=\"http://www.portalfiscal.inf.br/nfe\"><evento><infEvento><tpEvento>{tpEvento}</tpEvento></infEvento></evento>" +
+        $"<retEvento><infEvento><cStat>{cStat}</cStat><tpEvento>{tpEvento}</tpEvento></infEvento></retEvento></procEventoNFe>";
 
     private static int PortaLivre()
     {
@@ -51,12 +55,12 @@ public sealed class Ambiente : IDisposable
         return caminho;
     }
 
-    /// <summary>Quatro pastas: 2 autorizadas em Enviadas, 1 em Enviadas2, 1 cancelamento numa subpasta de Canceladas, 1 NF-e.</summary>
+    /// <summary>Quatro pastas: 2 autorizadas em Enviadas, 1 em Enviadas2 com o mesmo nome de uma delas, 1 cancelamento numa subpasta de Canceladas, 1 NF-e.</summary>
     public void PrepararPastas(DateTime gravadoEm)
     {
         Xml("Enviadas", "a.xml", Autorizada, gravadoEm);
         Xml("Enviadas", "b.xml", Autorizada, gravadoEm);
-        Xml("Enviadas2", "c.xml", Autorizada, gravadoEm);
+        Xml("Enviadas2", "a.xml", Autorizada, gravadoEm);
         Xml(Path.Combine("Canceladas", "2024"), "d.xml", Evento("110111", "135"), gravadoEm);
         Xml("Nfe", "e.xml", Autorizada, gravadoEm);
         GravarConfig("Enviadas", "Enviadas2", "Canceladas", "Nfe");
@@ -77,7 +81,7 @@ public sealed class Ambiente : IDisposable
     {
         Directory.CreateDirectory(Path.Combine(Pasta, "ftp", "xmls"));
         ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-            $"-m pyftpdlib -i 127.0.0.1 -p {porta} -w -d {Path.Combine(Pasta, "ftp")} -u FTP_USERNAME_PLACEHOLDER -P FTP_PASSWORD_PLACEHOLDER")
+            $"-m pyftpdlib -i 127.0.0.1 -p {porta} -w -d {Path.Combine(Pasta, "ftp")} -u loja -P segredo")
         { UseShellExecute = false, RedirectStandardError = true });
         ftp!.BeginErrorReadLine();
         Esperar(() =>
@@ -93,7 +97,7 @@ public sealed class Ambiente : IDisposable
         var zip = Path.Combine(Pasta, "ftp", "xmls", "Loja", mes, tipo, $"CAIXA_7_{tipo}_xmls_{mes}.zip");
         if (!File.Exists(zip)) return null;
         using var arquivo = ZipFile.OpenRead(zip);
-        return arquivo.Entries.Select(e => e.Name).OrderBy(n => n).ToArray();
+        return arquivo.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal).ToArray();
     }
 
     public static void Esperar(Func<bool> condicao, int segundos = 20)

@@ -51,7 +51,7 @@ public class XmlProcessorServiceTests
 
         RodarServicoAte(ambiente, "Processamento mensal concluído com sucesso!");
 
-        Assert.Equal(new[] { "a.xml", "b.xml", "c.xml" }, ambiente.ZipRecebido(MesDosXmls, "Enviadas"));
+        Assert.Equal(new[] { "a.xml", "a_2.xml", "b.xml" }, ambiente.ZipRecebido(MesDosXmls, "Enviadas"));
         Assert.Equal(new[] { "d.xml" }, ambiente.ZipRecebido(MesDosXmls, "Canceladas"));
         Assert.Equal(new[] { "e.xml" }, ambiente.ZipRecebido(MesDosXmls, "Nfe"));
         Assert.Equal(DiaUm.ToString("yyyy-MM"), File.ReadAllText(controle));

@@ -19,7 +19,7 @@ public class XmlTransferServiceTests
         new XmlTransferService().TransferirXmlsParaServidor();
         new XmlTransferService().TransferirXmlsParaServidor();
 
-        Assert.Equal(new[] { "a.xml", "b.xml", "c.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Enviadas"));
+        Assert.Equal(new[] { "a.xml", "a_2.xml", "b.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Enviadas"));
         Assert.Equal(new[] { "d.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Canceladas"));
         Assert.Equal(new[] { "e.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Nfe"));
         Assert.Null(ambiente.ZipRecebido(NomeMesPassado, "Enviadas2"));
@@ -62,7 +62,7 @@ public class XmlTransferServiceTests
 
         new XmlTransferService().TransferirXmlsParaServidor();
 
-        Assert.Equal(new[] { "c.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Enviadas"));
+        Assert.Equal(new[] { "a.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Enviadas"));
         Assert.Equal(new[] { "e.xml" }, ambiente.ZipRecebido(NomeMesPassado, "Nfe"));
     }
 
