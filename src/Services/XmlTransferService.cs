@@ -322,21 +322,21 @@ public class XmlTransferService
             EventLog.WriteEntry("XmlTransferService", $"Buscando XMLs válidas em: {caminhoXml}", EventLogEntryType.Information);
 
             // Pega o mês passado - APENAS VALIDADAS, NÃO CANCELADAS
-            var mesPassadoApenasValidas = DateTime.Now.AddMonths(-1);
+            var mesPassado = DateTime.Now.AddMonths(-1);
 
-            var todasAsValidas = Directory.GetFiles(caminhoXml, "*.xml", SearchOption.TopDirectoryOnly);
+            var todosOsArquivos = Directory.GetFiles(caminhoXml, "*.xml", SearchOption.TopDirectoryOnly);
 
-            EventLog.WriteEntry("XmlTransferService", $"Encontrados {todasAsValidas.Length} arquivos XML total", EventLogEntryType.Information);
+            EventLog.WriteEntry("XmlTransferService", $"Encontrados {todosOsArquivos.Length} arquivos XML total", EventLogEntryType.Information);
 
-            var xmlsValidasMesPassado = todasAsValidas.Where(arquivo =>
+            var xmlsValidasMesPassado = todosOsArquivos.Where(arquivo =>
             {
                 try
                 {
                     var fileInfo = new FileInfo(arquivo);
 
                     // Primeiro filtro: deve ser do mês passado
-                    if (fileInfo.LastWriteTime.Year != mesPassadoApenasValidas.Year ||
-                        fileInfo.LastWriteTime.Month != mesPassadoApenasValidas.Month)
+                    if (fileInfo.LastWriteTime.Year != mesPassado.Year ||
+                        fileInfo.LastWriteTime.Month != mesPassado.Month)
                     {
                         return false;
                     }
@@ -368,7 +368,7 @@ public class XmlTransferService
             EventLog.WriteEntry("XmlTransferService", $"Buscando eventos XML cancelados em: {caminhoXml}", EventLogEntryType.Information);
 
             // Pega o mês passado - APENAS CANCELADOS
-            var mesPassadoApenasCancelados = DateTime.Now.AddMonths(-1);
+            var mesPassado = DateTime.Now.AddMonths(-1);
 
             var todosOsArquivos = Directory.GetFiles(caminhoXml, "*.xml", SearchOption.AllDirectories);
 
@@ -381,8 +381,8 @@ public class XmlTransferService
                     var fileInfo = new FileInfo(arquivo);
 
                     // Primeiro filtro: deve ser do mês passado                    
-                    if (fileInfo.LastWriteTime.Year != mesPassadoApenasCancelados.Year ||
-                        fileInfo.LastWriteTime.Month != mesPassadoApenasCancelados.Month)
+                    if (fileInfo.LastWriteTime.Year != mesPassado.Year ||
+                        fileInfo.LastWriteTime.Month != mesPassado.Month)
                     {
                         return false;
                     }
